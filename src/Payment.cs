@@ -127,9 +127,7 @@ namespace pos
             {
                 paymentRequest.ExtData = paymentRequest.ExtData + "<TipRequest>1</TipRequest>";
             }
-            string dir = "";
-            if (dir.EndsWith(":")) dir += "\\";
-            paymentRequest.SigSavePath = dir;
+            paymentRequest.SigSavePath = "";
             doPayment();
         }
         /// <summary>
