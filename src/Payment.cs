@@ -138,8 +138,7 @@ namespace pos
         {
             pg.PaymentRequest = paymentRequest;
             //开启线程轮询刷卡机状态
-            ThreadStart processThread = new ThreadStart(Run);
-            process = new Thread(processThread);
+            process = new Thread(Run);
             process.IsBackground = true;
             process.Start();
             //等待交易完毕
