@@ -31,7 +31,7 @@ namespace pos
                     sw.WriteLine(DateTime.Now.ToString()+s);
                 }
             }
-            catch (Exception E)
+            catch (Exception)
             {
 
             }
