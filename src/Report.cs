@@ -1,5 +1,3 @@
-using static POSLink.ReportRequest;
-
 namespace pos
 {
     /// <summary>
