@@ -19,8 +19,7 @@ namespace pos
         /// </summary>
         private void Run()
         {
-            // The starting value is overwritten on the first pass and never read.
-            int stateCode = 9;
+            int stateCode;
             while (true)
             {
                 stateCode = pg.GetReportedStatus();
